@@ -406,7 +406,7 @@ public class Manager : MonoBehaviour
             // ポイントエフェクトのインスタンス
             Instantiate(pointEf, new Vector2(randPosX, randPosY), transform.rotation);
             // フラッシュエフェクトのインスタンス
-            GameObject InstClone = Instantiate(flashEf, new Vector2(randPosX, randPosY + 0.4f), transform.rotation) as GameObject;
+            GameObject InstClone = Instantiate(flashEf, new Vector2(randPosX, randPosY + 0.4f), transform.rotation);
             // 上記オブジェクトは遅延破壊
             Destroy(InstClone, 0.6f);
             // 等間隔に待つ
@@ -469,7 +469,7 @@ public class Manager : MonoBehaviour
             float randPosX = UnityEngine.Random.Range(-1.0f, 1.0f);
             float randPosY = UnityEngine.Random.Range(-2.0f, 2.0f);
             // ハートエフェクトのインスタンス
-            GameObject InstClone = Instantiate(heartEf, new Vector2(randPosX, randPosY), transform.rotation) as GameObject;
+            GameObject InstClone = Instantiate(heartEf, new Vector2(randPosX, randPosY), transform.rotation);
             // 上記オブジェクトは遅延破壊
             Destroy(InstClone, 0.6f);
             // 等間隔に待つ

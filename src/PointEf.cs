@@ -25,7 +25,7 @@ public class PointEf : MonoBehaviour {
         yield return new WaitForSeconds(1.0f);
         // ハートエフェクトのインスタンス
         soundManager.SEPlay(2);
-        GameObject InstClone = Instantiate(heartEf, new Vector2(transform.position.x, transform.position.y + 0.4f), transform.rotation) as GameObject;
+        GameObject InstClone = Instantiate(heartEf, new Vector2(transform.position.x, transform.position.y + 0.4f), transform.rotation);
         // 上記オブジェクトは遅延破壊
         Destroy(InstClone, 0.6f);
         // The header refreshes as each point effect lands, and then the effect removes itself.

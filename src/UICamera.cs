@@ -4,7 +4,7 @@ public class UICamera : MonoBehaviour {
 	void Awake() {
 		Camera camera = gameObject.GetComponent<Camera>();
 		float x = 1.775f;
-		float y = (float)Screen.height/(float)Screen.width;
+		float y = (float)Screen.height/Screen.width;
 		// Target height/width is 1.775; a wider screen gets side bars, e.g. ratio 1.5 gives width
 		// 0.845.
 		if (x > y) {
