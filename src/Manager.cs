@@ -191,30 +191,30 @@ public class Manager : MonoBehaviour
         // Events come from the sheet for the chosen area; areaNum is 1-based, so sheet index is
         // areaNum - 1. Both arrays are sized to the whole sheet, and only the first statChk slots
         // get filled.
-        int[] z = new int[eventList.sheets[areaNum -1].list.Count];
+        int[] eventID = new int[eventList.sheets[areaNum -1].list.Count];
         int[] point = new int[eventList.sheets[areaNum - 1].list.Count];
 
         for (int i = 0; i < eventList.sheets[areaNum - 1].list.Count; i++){
 
             //プレイヤーレベルに合致するイベントを取得
             if(playerLevel >= eventList.sheets[areaNum - 1].list[i].LvMin && playerLevel <= eventList.sheets[areaNum - 1].list[i].LvMax){
-                z[statChk] = eventList.sheets[areaNum - 1].list[i].eventID;
+                eventID[statChk] = eventList.sheets[areaNum - 1].list[i].eventID;
                 point[statChk] = eventList.sheets[areaNum - 1].list[i].lovePoint;
                 statChk++;
             }
         }
         //Random.Rangeの最大値は含まれない
         int rndCount = UnityEngine.Random.Range(0, statChk);
-        eventNum = z[rndCount];
+        eventNum = eventID[rndCount];
         eventManager.addlovePoint = point[rndCount];
         // With more than one candidate, an event that repeats the previous pick is swapped for a
         // neighbouring index, so the same event never plays twice in a row from this area list.
         if(statChk > 1 && eventLog == eventNum){
             if(rndCount > 0 ){
-                eventNum = z[rndCount - 1];
+                eventNum = eventID[rndCount - 1];
                 eventManager.addlovePoint = point[rndCount -1];
             } else if(rndCount == 0){
-                eventNum = z[rndCount + 1];
+                eventNum = eventID[rndCount + 1];
                 eventManager.addlovePoint = point[rndCount + 1];
             }
         }
